@@ -13,7 +13,7 @@ namespace Test
         private Blog _Blog;
         private Article[] _Articles;
 
-        [TestFixtureSetUp]
+        [OneTimeSetUp]
         public void SetUp()
         {
             var _Access = AccessRoot.Login(AccountSettings.UserName, AccountSettings.Password);

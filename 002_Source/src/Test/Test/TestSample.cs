@@ -4,7 +4,7 @@ using System;
 
 using NUnit.Framework;
 
-using ZenveVik.BloggerAccessLibrary;
+using ZenveVik.BloggerAccess;
 
 #endregion
 
