@@ -89,5 +89,52 @@ namespace Test
             Console.WriteLine("Blog articles containing \"{0}\":", _Condition.Words);
             _Articles.ForEach((i, index) => Console.WriteLine("{0} at {1}", i.Title, i.PageUrl));
         }
+
+        [Test]
+        public void WithTitle()
+        {
+            var _Title = this._Articles[0].Title;
+            var _Condition = _Blog.CreateSearchCondition();
+            _Condition.Title = _Title.Substring(1);
+            Assert.IsTrue(_Blog.GetArticles(_Condition).Any(i => i.PageUrl == this._Articles[0].PageUrl), "Article containing the title should be found.");
+
+            _Condition = _Blog.CreateSearchCondition();
+            _Condition.Title = _Title.Substring(1);
+            _Condition.Exact = true;
+            Assert.IsFalse(_Blog.GetArticles(_Condition).Any(), "No article has exactly a part of the title.");
+        }
+
+        [Test]
+        public void WithAuthor()
+        {
+            var _Condition = _Blog.CreateSearchCondition();
+            _Condition.Author = this._Articles[0].AtomEntry.Authors.First().Name;
+            Assert.Greater(_Blog.GetArticles(_Condition).Length, 0, "Articles of the author should be found.");
+
+            _Condition = _Blog.CreateSearchCondition();
+            _Condition.Author = "nobody";
+            Assert.AreEqual(0, _Blog.GetArticles(_Condition).Length, "No article of another author should be found.");
+        }
+
+        [Test]
+        public void WithCategoryWithoutScheme()
+        {
+            var _Category = _Blog.CreateCategory();
+            _Category.Term = _Blog.GetCategories().First().Term;
+            var _Condition = _Blog.CreateSearchCondition();
+            _Condition.Categories = new[] { _Category };
+
+            var _Articles = _Blog.GetArticles(_Condition);
+            Assert.Greater(_Articles.Length, 0, "More than 1 article should be found.");
+            _Articles.ForEach(i => Assert.IsTrue(i.Categories.Any(c => c.Term == _Category.Term), "Found article doesn't have the expected category."));
+        }
+
+        [Test]
+        public void WithModifiedSince()
+        {
+            var _Condition = _Blog.CreateSearchCondition();
+            _Condition.ModifiedSince = DateTime.Now.AddMinutes(1);
+            Assert.Throws<Google.GData.Client.GDataNotModifiedException>(() => _Blog.GetArticles(_Condition));
+        }
     }
 }
