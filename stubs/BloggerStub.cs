@@ -164,7 +164,7 @@ namespace BloggerStub {
             if (request.Method == "POST" && rest.Length == 0) {
                 var post = new XElement(Atom + "entry", new XElement(Atom + "id",
                     blog.Elements(Atom + "entry").Select(x => (long)x.Element(Atom + "id")).DefaultIfEmpty(0).Max() + 1));
-                Store(post, XElement.Parse(request.Body), blog);
+                Store(post, XElement.Parse(request.Body));
                 blog.Add(post);
                 return (201, "application/atom+xml", PostEntry(blog, post).ToString());
             }
@@ -173,7 +173,7 @@ namespace BloggerStub {
                 return (404, "text/plain", "Not found");
             }
             if (request.Method == "PUT") {
-                Store(found, XElement.Parse(request.Body), blog);
+                Store(found, XElement.Parse(request.Body));
                 return Atom200(PostEntry(blog, found));
             }
             if (request.Method == "DELETE") {
@@ -192,7 +192,7 @@ namespace BloggerStub {
         private static (int, string, string) Query(XElement blog, IEnumerable<string> labels, Request request) {
             var posts = blog.Elements(Atom + "entry");
             if (request.Headers.TryGetValue("If-Modified-Since", out var since)
-                && !posts.Any(x => Date(x, "updated") > DateTimeOffset.Parse(since, CultureInfo.InvariantCulture))) {
+                && !posts.Any(x => Date(x, "updated") > Parse(since))) {
                 return (304, "text/plain", "");
             }
             var query = request.Query;
@@ -211,10 +211,12 @@ namespace BloggerStub {
                     : posts.Where(x => ((string)x.Element(Atom + "title")).Contains(title));
             }
             if (query.TryGetValue("published-min", out var min)) {
-                posts = posts.Where(x => Date(x, "published") >= DateTimeOffset.Parse(min, CultureInfo.InvariantCulture));
+                var from = Parse(min);
+                posts = posts.Where(x => Date(x, "published") >= from);
             }
             if (query.TryGetValue("published-max", out var max)) {
-                posts = posts.Where(x => Date(x, "published") < DateTimeOffset.Parse(max, CultureInfo.InvariantCulture));
+                var to = Parse(max);
+                posts = posts.Where(x => Date(x, "published") < to);
             }
             var start = query.TryGetValue("start-index", out var index) ? int.Parse(index) : 1;
             var count = query.TryGetValue("max-results", out var results) ? int.Parse(results) : 25;
@@ -226,7 +228,7 @@ namespace BloggerStub {
         }
 
         /// <summary>Keeps what the client may set on a post, as the sent entry has it.</summary>
-        private static void Store(XElement post, XElement sent, XElement blog) {
+        private static void Store(XElement post, XElement sent) {
             var published = sent.Element(Atom + "published") ?? new XElement(Atom + "published", Now());
             var draft = sent.Descendants().Any(x => x.Name.LocalName == "draft" && x.Value == "yes");
             post.Elements().Where(x => x.Name != Atom + "id").Remove();
@@ -270,7 +272,11 @@ namespace BloggerStub {
         }
 
         private static DateTimeOffset Date(XElement post, string name) {
-            return DateTimeOffset.Parse((string)post.Element(Atom + name) ?? (string)post.Element(Atom + "published"), CultureInfo.InvariantCulture);
+            return Parse((string)post.Element(Atom + name) ?? (string)post.Element(Atom + "published"));
+        }
+
+        private static DateTimeOffset Parse(string date) {
+            return DateTimeOffset.Parse(date, CultureInfo.InvariantCulture);
         }
 
         private static string PageUrl(XElement blog) {
