@@ -5,7 +5,7 @@ namespace ZenveVik.BloggerAccess {
     public class AccessRoot {
         private static string ServiceName = "blogger";
         private static string AppName = "blogger-example";
-        private static string BlogRootUri = "http://www.blogger.com/feeds/default/blogs";
+        private static string BlogRootUri = "https://www.blogger.com/feeds/default/blogs";
         private static string BlogPostUri = "http://schemas.google.com/g/2005#post";
 
         private readonly Service _Service;
