@@ -20,9 +20,9 @@ namespace ZenveVik.BloggerAccess {
 
         public Article[] GetArticles(FeedQuery query) {
             var feed = _Root.Service.Query(query);
-            var arr = feed.Entries
-                .Select(entry => new Article(this, entry));
-            return arr.ToArray();
+            return feed.Entries
+                .Select(entry => new Article(this, entry))
+                .ToArray();
         }
 
         public Article[] GetArticles() {
